@@ -1,0 +1,8 @@
+namespace LorriVia
+{
+    public enum MessageFormType
+    {
+        OK = 0,
+        YesNo = 1
+    }
+}
