@@ -16,7 +16,7 @@ namespace SpaceManager
         /// Relative paths like "accountingdata" resolve against this base only because it ends in
         /// '/'; without the trailing slash the last segment would be replaced.
         /// </summary>
-        static readonly string _spaceURL = "https://testapi.spacebank.ge/api/v1-business/companies/";
+        static readonly string _spaceURL = System.Configuration.ConfigurationManager.AppSettings["SpaceURL"] ?? "https://testapi.spacebank.ge/api/v1-business/companies/";
 
         [STAThread]
         static async Task Main(params string[] args)
