@@ -35,7 +35,7 @@ namespace LorriVia.Helpers
                 try
                 {
                     wc.Headers.Add("Content-Type", "application/json");
-                    var data = wc.DownloadString(new Uri("http://account.updates.example/Program/GetUpdateInfo"));
+                    var data = wc.DownloadString(new Uri(System.Configuration.ConfigurationManager.AppSettings["UpdateInfoURL"] ?? "http://account.updates.example/Program/GetUpdateInfo"));
                     if (string.IsNullOrEmpty(data))
                         return null;
 
