@@ -1,31 +1,47 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 
 /// <summary>
-/// Answers the next modal window (a file dialog or a message box) that a click opens, from the
-/// modal window's own message loop, the way a user would.
+/// Answers, in order, the modal windows (file dialogs, message boxes) that a click opens, from the
+/// modal window's own message loop, the way a user would, and keeps the text of each message box.
 /// </summary>
 public static class Modal
 {
+    static readonly Queue<Action<Form>> Answers = new Queue<Action<Form>>();
+    static readonly HashSet<Form> Answered = new HashSet<Form>();
+    static Timer _timer;
+
+    public static readonly List<string> Messages = new List<string>();
+
     public static void Answer(Action<Form> answer)
     {
-        var timer = new Timer { Interval = 100 };
-        timer.Tick += (s, e) =>
+        Answers.Enqueue(answer);
+        if (_timer != null) return;
+        _timer = new Timer { Interval = 100 };
+        _timer.Tick += (s, e) =>
         {
-            var dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal);
+            var dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal && !Answered.Contains(f));
             if (dialog == null) return;
-            timer.Dispose();
-            answer(dialog);
+            Answered.Add(dialog);
+            var next = Answers.Dequeue();
+            if (Answers.Count == 0) { _timer.Dispose(); _timer = null; }
+            next(dialog);
         };
-        timer.Start();
+        _timer.Start();
     }
 
     public static IEnumerable<Control> Controls(Control parent) =>
         parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(Controls(c)));
 
-    public static void Press(string button) => Answer(dialog => Press(dialog, button));
+    /// <summary>Presses a message box's button after keeping its text.</summary>
+    public static void Press(string button) => Answer(dialog =>
+    {
+        Messages.Add(dialog.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(dialog) as string);
+        Press(dialog, button);
+    });
 
     static void Press(Form dialog, string button) =>
         Controls(dialog).OfType<Button>().First(b => b.Text.Replace("&", "") == button).PerformClick();
