@@ -133,7 +133,7 @@ public class EscalesTests : IClassFixture<EscalesDatabase>, IDisposable
     public void AnUnreachableCasScaleIsNeitherClearedNorWritten()
     {
         var scale = new ScaleConnector();
-        scale.Initialise(2, "10.0.0.9", 3);
+        scale.Initialise(2, "192.168.1.2", 3);
         Assert.False(scale.SyncDataToScale(true));
     }
 }
