@@ -26,7 +26,6 @@ namespace SpreadsheetGear
 
     public interface IWorksheet
     {
-        string Name { get; }
         IRange Range { get; }
         IRange Cells { get; }
     }
@@ -45,7 +44,7 @@ namespace SpreadsheetGear
 
     public static class Factory
     {
-        public static IWorkbook GetWorkbook() => new Workbook(new[] { new Worksheet("Sheet1") });
+        internal static IWorkbook GetWorkbook() => new Workbook(new[] { new Worksheet("Sheet1") });
 
         public static IWorkbook GetWorkbook(string filename, CultureInfo culture)
         {
