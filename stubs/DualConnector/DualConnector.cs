@@ -1,7 +1,12 @@
 // Stand-in for the DualConnector library of Verifone terminals (DCLink, SAPacket, ISAPacket), a
 // vendor library and device that can't be had here. A plain terminal: it answers each operation code
-// VerifonePOS sends from the request it got, with texts in the terminal's Cyrillic coding of Georgian.
+// VerifonePOS sends from the request it got and from its journal of operations (a file per terminal in
+// the temp folder), with texts in the terminal's Cyrillic coding of Georgian. Every answer but a copy
+// gets the next receipt number, kept with its receipt; a day close starts a new day.
 using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 
 namespace DualConnector
 {
@@ -41,9 +46,18 @@ namespace DualConnector
 
     public class DCLink : IDisposable
     {
-        // "დამტკიცდა" (approved) and the operation names in the terminal's coding.
+        // "დამტკიცდა" (approved), "უარყოფილია" (declined) and the operation names in the terminal's coding.
         private const string Approved = "пмяехйыпм";
+        private const string Declined = "имдзкрйцйм";
         private static readonly Random Numbers = new Random();
+        private static readonly Dictionary<string, string> Names = new Dictionary<string, string>
+        {
+            { "1", "смпмщпм" },         // გადახდა, payment
+            { "4", "двьвдомцй" },       // რევერსალი, reversal
+            { "29", "пмэдиювэм" },      // დაბრუნება, refund
+            { "59", "пгйо пмщидьм" },   // დღის დახურვა, day close
+            { "26", "хмьнйдй" },        // კავშირი, connection
+        };
 
         public string ErrorDescription { get; private set; }
 
@@ -55,19 +69,16 @@ namespace DualConnector
 
         public int Exchange(ref ISAPacket request, ref ISAPacket response, int timeout)
         {
+            int code = request.OperationCode;
+            bool copy = code == 63 && request.CommandMode2 == 22;
             string name;
-            switch (request.OperationCode)
+            // ქვითრის ასლი (receipt copy) or X ანგარიში (X report)
+            if (code == 63)
+                name = copy ? "Яьйждйо моцй" : "X мюсмдйнй " + request.CommandMode2;
+            else if (!Names.TryGetValue(code.ToString(), out name))
             {
-                case 1: name = "смпмщпм"; break;          // გადახდა, payment
-                case 4: name = "двьвдомцй"; break;        // რევერსალი, reversal
-                case 29: name = "пмэдиювэм"; break;       // დაბრუნება, refund
-                case 59: name = "пгйо пмщидьм"; break;    // დღის დახურვა, day close
-                case 26: name = "хмьнйдй"; break;         // კავშირი, connection
-                // ქვითრის ასლი (receipt copy) or X ანგარიში (X report)
-                case 63: name = request.CommandMode2 == 22 ? "Яьйждйо моцй" : "X мюсмдйнй " + request.CommandMode2; break;
-                default:
-                    ErrorDescription = "Unknown operation code " + request.OperationCode;
-                    return 2;
+                ErrorDescription = "Unknown operation code " + code;
+                return 2;
             }
             if (string.IsNullOrEmpty(request.TerminalID))
             {
@@ -75,16 +86,45 @@ namespace DualConnector
                 return 1;
             }
 
-            bool money = request.OperationCode == 1 || request.OperationCode == 4 || request.OperationCode == 29;
-            response.Status = 1;
-            response.ResponseCodeHost = "000";
-            response.TextResponse = Approved;
+            // A journal line: receipt number, operation code, amount, currency, RRN, then the receipt's lines.
+            var journal = Path.Combine(Path.GetTempPath(), "dualconnector-" + request.TerminalID + ".txt");
+            var operations = File.Exists(journal) ? File.ReadAllLines(journal).Select(line => line.Split('\t')).ToList() : new List<string[]>();
+            string asked = request.AdditionalData, rrn = request.ReferenceNumber;
+            var kept = copy ? operations.FirstOrDefault(o => o[0] == asked) : null;
+            bool refused = copy ? kept == null : code == 4 && (!operations.Any(o => o[1] == "1" && o[4] == rrn) || operations.Any(o => o[1] == "4" && o[4] == rrn));
+            response.Status = refused ? 0 : 1;
+            response.ResponseCodeHost = refused ? "100" : "000";
+            response.TextResponse = refused ? Declined : Approved;
+            response.ReceiptData = name + "\r\nTID: " + request.TerminalID + "\r\n" + Declined;
+            if (refused)
+                return 0;
+
+            bool money = code == 1 || code == 4 || code == 29;
+            string number = copy ? kept[0] : (operations.Count + 1).ToString();
             response.AuthorizationCode = money ? request.AuthorizationCode ?? Numbers.Next(100000, 999999).ToString() : null;
-            response.ReferenceNumber = money ? request.ReferenceNumber ?? DateTime.Now.ToString("yyMMddHHmmss") : null;
-            response.AdditionalData = request.CommandMode2 == 22 ? request.AdditionalData : null;
+            response.ReferenceNumber = money ? rrn ?? DateTime.Now.ToString("yyMMdd") + number.PadLeft(6, '0') : null;
+            response.AdditionalData = number;
+            if (copy)
+            {
+                response.ReceiptData = name + "\r\n" + string.Join("\r\n", kept.Skip(5));
+                return 0;
+            }
+
+            // Reports count and total the payments, refunds and reversals since the last day close.
+            string report = "";
+            if (code == 59 || code == 63)
+            {
+                var day = operations.Skip(operations.FindLastIndex(o => o[1] == "59") + 1).Where(o => o[1] == "1" || o[1] == "4" || o[1] == "29").ToList();
+                foreach (var kind in new[] { "1", "29", "4" })
+                    report += "\r\n" + Names[kind] + " " + day.Count(o => o[1] == kind) + " " + day.Where(o => o[1] == kind).Sum(o => long.Parse(o[2]));
+                if (request.CommandMode2 == 21)
+                    report += string.Concat(day.Select(o => "\r\n" + o[0] + " " + Names[o[1]] + " " + o[2] + " " + o[3] + " RRN: " + o[4]));
+            }
             response.ReceiptData = name + "\r\nTID: " + request.TerminalID
                 + (money ? "\r\n" + request.Amount + " " + request.CurrencyCode + "\r\nRRN: " + response.ReferenceNumber + "\r\nAUTH: " + response.AuthorizationCode : "")
+                + report + "\r\nЯьйжмдй " + number // ქვითარი, receipt
                 + (request.ProcessingFlag == 106 ? "\r\nCASH" : "") + "\r\n" + Approved;
+            File.AppendAllLines(journal, new[] { string.Join("\t", number, code, request.Amount, request.CurrencyCode, response.ReferenceNumber, response.ReceiptData.Replace("\r\n", "\t")) });
             return 0;
         }
 

@@ -1,7 +1,8 @@
 // Stand-in for the Xconnect (Ingenico) terminal driver IngenicoHelper.IngenicoAPI, a device and vendor
 // library that can't be had here; compiled into POSManager beside the project's Transaction. A plain
 // terminal: it approves amounts in ISO numeric currencies, declines others with "code - text", keeps
-// the operations it issued (a file per terminal alias in the temp folder) and voids only those.
+// the operations it issued (a file per terminal alias in the temp folder: id, kind, amount), voids only
+// those and totals them in its reports.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -42,7 +43,7 @@ namespace IngenicoHelper
                 t.DocumentNr = t.STAN;
                 t.CardType = "VISA";
                 t.ErrorText = "00 - Approved";
-                File.AppendAllLines(Journal, new[] { t.OperationID });
+                File.AppendAllLines(Journal, new[] { t.OperationID + " " + operation + " " + amount });
             }
             Transaction.Receipts.Add($"{operation}\nTERMINAL {Alias}\nAMOUNT {amount / 100m:0.00} {currency}\nRRN {t.RRN}\nAUTH {t.AuthCode}\n{t.ErrorText}");
             return t;
@@ -52,7 +53,7 @@ namespace IngenicoHelper
         {
             Transaction.Receipts.Clear();
             var issued = Issued;
-            if (!issued.Remove(operationId ?? ""))
+            if (issued.RemoveAll(line => line.Split(' ')[0] == operationId) == 0)
                 return false;
             File.WriteAllLines(Journal, issued);
             Transaction.Receipts.Add($"VOID\nTERMINAL {Alias}\nOPERATION {operationId}");
@@ -62,7 +63,7 @@ namespace IngenicoHelper
         public bool CloseDay()
         {
             Transaction.Receipts.Clear();
-            Transaction.Receipts.Add($"CLOSE DAY\nTERMINAL {Alias}\nOPERATIONS {Issued.Count}");
+            Transaction.Receipts.Add($"CLOSE DAY\nTERMINAL {Alias}\n{Totals()}");
             File.Delete(Journal);
             return true;
         }
@@ -70,8 +71,15 @@ namespace IngenicoHelper
         public bool PrintTotals()
         {
             Transaction.Receipts.Clear();
-            Transaction.Receipts.Add($"X REPORT\nTERMINAL {Alias}\nOPERATIONS {Issued.Count}");
+            Transaction.Receipts.Add($"X REPORT\nTERMINAL {Alias}\n{Totals()}");
             return true;
+        }
+
+        private string Totals()
+        {
+            var operations = Issued.Select(line => line.Split(' ')).ToList();
+            return $"OPERATIONS {operations.Count}" + string.Concat(new[] { "SALE", "CREDIT" }.Select(kind =>
+                $"\n{kind}S {operations.Count(o => o[1] == kind)} {operations.Where(o => o[1] == kind).Sum(o => long.Parse(o[2])) / 100m:0.00}"));
         }
 
         public void DisposeAPI()

@@ -1,12 +1,14 @@
 // Stand-in for a Kaspi.kz payment terminal's HTTP API (payment, refund, status), a device that can't
-// be had here. A plain terminal: each process answers "wait" on its first two polls, then "success"
-// with a cheque built from its request, or "fail" for a refund of a transaction it never made.
+// be had here. A plain terminal: each process answers "wait" on its first two polls, then its outcome,
+// the same on every later poll: "success" with a cheque built from its request, or "fail" for a refund
+// of a transaction it never made or of more than is left of that payment.
 // Start: dotnet stubs/KaspiTerminal/bin/Debug/net10.0/KaspiTerminal.dll --urls http://127.0.0.1:5092
 using System.Collections.Concurrent;
+using System.Globalization;
 
 var app = WebApplication.Create(args);
 var processes = new ConcurrentDictionary<string, Operation>();
-var payments = new ConcurrentDictionary<string, string>();
+var left = new Dictionary<string, decimal>(); // what is left of each payment after its refunds
 
 IResult Start(Operation operation)
 {
@@ -15,19 +17,20 @@ IResult Start(Operation operation)
     return Results.Json(new { processId = id, status = "wait" });
 }
 
-app.MapGet("/payment", (string amount, string owncheque) => Start(new Operation("payment", amount, null)));
-app.MapGet("/refund", (string method, string amount, string transactionId, string owncheque) =>
-    Start(new Operation("refund", amount, transactionId)));
-app.MapGet("/status", (string processId) =>
+IResult Complete(string processId, Operation op)
 {
-    if (!processes.TryGetValue(processId, out var op))
-        return Results.Json(new { processId, status = "unknown" });
-    if (++op.Polls <= 2)
-        return Results.Json(new { processId, status = "wait" });
-    if (op.Type == "refund" && !payments.ContainsKey(op.TransactionId ?? ""))
-        return Results.Json(new { processId, status = "fail", message = "Transaction " + op.TransactionId + " not found" });
-    var transactionId = op.TransactionId ?? DateTime.Now.Ticks.ToString();
-    payments[transactionId] = op.Amount;
+    var amount = decimal.Parse(op.Amount, CultureInfo.InvariantCulture);
+    if (op.Type == "refund")
+    {
+        if (!left.TryGetValue(op.TransactionId ?? "", out var rest))
+            return Results.Json(new { processId, status = "fail", message = "Transaction " + op.TransactionId + " not found" });
+        if (amount > rest)
+            return Results.Json(new { processId, status = "fail", message = "Only " + rest + " is left of transaction " + op.TransactionId });
+        left[op.TransactionId] = rest - amount;
+    }
+    var transactionId = DateTime.Now.Ticks.ToString();
+    if (op.Type == "payment")
+        left[transactionId] = amount;
     var rrn = transactionId.Substring(transactionId.Length - 12);
     return Results.Json(new
     {
@@ -42,6 +45,19 @@ app.MapGet("/status", (string processId) =>
             authorizationCode = rrn.Substring(6), hostResponseCode = "00", icc = ""
         }
     });
+}
+
+app.MapGet("/payment", (string amount, string owncheque) => Start(new Operation("payment", amount, null)));
+app.MapGet("/refund", (string method, string amount, string transactionId, string owncheque) =>
+    Start(new Operation("refund", amount, transactionId)));
+app.MapGet("/status", (string processId) =>
+{
+    if (!processes.TryGetValue(processId, out var op))
+        return Results.Json(new { processId, status = "unknown" });
+    if (++op.Polls <= 2)
+        return Results.Json(new { processId, status = "wait" });
+    lock (left)
+        return op.Outcome ??= Complete(processId, op);
 });
 
 app.Run();
@@ -50,4 +66,5 @@ class Operation(string type, string amount, string transactionId)
 {
     public string Type = type, Amount = amount, TransactionId = transactionId;
     public int Polls;
+    public IResult Outcome;
 }

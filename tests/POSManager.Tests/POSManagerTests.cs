@@ -42,7 +42,7 @@ public class POSManagerTests : IClassFixture<KaspiTerminalStub>
         Assert.Contains("500 840", refund.RawData);
         Assert.Equal("X ანგარიში 20", Run("{\"ProtocolType\":0,\"OperationType\":\"xSummary\",\"TerminalAlias\":\"T1\"}").RawData.Split('\r')[0]);
         Assert.Equal("X ანგარიში 21", Run("{\"ProtocolType\":0,\"OperationType\":\"xDetailed\",\"TerminalAlias\":\"T1\"}").RawData.Split('\r')[0]);
-        Assert.Equal("77", Run("{\"ProtocolType\":0,\"OperationType\":\"CopyReceipt\",\"TerminalAlias\":\"T1\",\"TransacionId\":\"77\"}").AdditionalData);
+        Assert.Equal(payment.AdditionalData, Run("{\"ProtocolType\":0,\"OperationType\":\"CopyReceipt\",\"TerminalAlias\":\"T1\",\"TransacionId\":\"" + payment.AdditionalData + "\"}").AdditionalData);
 
         var refused = Run("{\"ProtocolType\":\"DualConnector\",\"OperationType\":\"CheckConnection\"}");
         Assert.Equal(-201, refused.StatusId);
