@@ -11,11 +11,11 @@ var build = int.Parse(args[1]);
 var package = new MemoryStream();
 using (var zip = new ZipFile { Password = build.ToString() })
 {
-    foreach (var file in Directory.GetFiles(folder, "*", SearchOption.AllDirectories))
-    {
-        var name = Regex.Replace(Path.GetRelativePath(folder, file).Replace('\\', '/'), @"[^\u0000-\u007F]", m => "#U" + ((int)m.Value[0]).ToString("X4"));
-        zip.AddEntry(name, File.ReadAllBytes(file));
-    }
+    // In ordinal order of the entries' names, so NORVOTIA.exe comes before NORVOTIA.exe.config.
+    var entries = Directory.GetFiles(folder, "*", SearchOption.AllDirectories).ToDictionary(file =>
+        Regex.Replace(Path.GetRelativePath(folder, file).Replace('\\', '/'), @"[^\u0000-\u007F]", m => "#U" + ((int)m.Value[0]).ToString("X4")));
+    foreach (var entry in entries.OrderBy(entry => entry.Key, StringComparer.Ordinal))
+        zip.AddEntry(entry.Key, File.ReadAllBytes(entry.Value));
     zip.Save(package);
 }
 var hash = Convert.ToHexString(SHA256.HashData(package.ToArray())).ToLowerInvariant();
