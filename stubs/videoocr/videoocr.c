@@ -1,11 +1,11 @@
 /* Stand-in for videoocr.dll, the native library of a passport reader, a device that can't be had here.
  * It exports the functions OCR's ViewModel imports. The document on the reader is the folder named by
  * the environment variable VIDEOOCR_DOCUMENT: pictures ir.png, colour.png, uv.png, chip.png (the chip's
- * picture) and face.png; chip files DG1.bin … DG16.bin, COM.bin and SOD.bin; mrz.txt and barcode.txt.
- * A read runs on a thread of its own and calls the registered callbacks; the reader's messages go to
- * the window given to voSethWnd as X ClientMessages that Mono's X11 driver takes as posted window
- * messages (_SWF_PostMessageAtom, data = hwnd, msg, wParam, lParam). Pictures are handed over as
- * libgdiplus bitmaps, which Image.FromHbitmap copies.
+ * picture) and face.png; chip files DG1.bin … DG16.bin, COM.bin and SOD.bin; mrz.txt (a passport's two
+ * MRZ lines, ICAO 9303) and barcode.txt. A read runs on a thread of its own and calls the registered
+ * callbacks; the reader's messages go to the window given to voSethWnd as X ClientMessages that Mono's
+ * X11 driver takes as posted window messages (_SWF_PostMessageAtom, data = hwnd, msg, wParam, lParam).
+ * Pictures are handed over as libgdiplus bitmaps, which Image.FromHbitmap copies.
  * Built by OCR's build: gcc -shared -fPIC -o libvideoocr.so videoocr.c -ldl -lpthread */
 #include <X11/Xlib.h>
 #include <dlfcn.h>
@@ -34,7 +34,7 @@ typedef struct {
 
 static status_t status;
 static unsigned long window;
-static int groups_required = 0x18FFFF, passive, active, stopping, terminated;
+static int groups_required = 0x18FFFF, passive, active, stopping, terminated, mrz_valid;
 static uint32_t parameter;
 static image_cb on_image, on_face;
 static rfid_cb on_rfid;
@@ -137,16 +137,83 @@ static int pause_ms(int ms)
     return !stopping;
 }
 
+static int mrz_value(char c) { return c >= '0' && c <= '9' ? c - '0' : c >= 'A' && c <= 'Z' ? c - 'A' + 10 : 0; }
+
+/* Whether the check digit text[n] holds for text[0] … text[n - 1]. */
+static int check(const char *text, int n)
+{
+    static const int weight[] = {7, 3, 1};
+    int sum = 0;
+    for (int i = 0; i < n; i++) sum += mrz_value(text[i]) * weight[i % 3];
+    return sum % 10 == mrz_value(text[n]);
+}
+
+/* A BSTR as Mono's BStr marshalling reads it here: a 32-bit length in bytes, UTF-16 characters, a zero. */
+static void *bstr(const char *text, int n)
+{
+    uint32_t *length = malloc(4 + 2 * n + 2);
+    uint16_t *chars = (uint16_t *)(length + 1);
+    *length = 2 * n;
+    for (int i = 0; i < n; i++) chars[i] = (unsigned char)text[i];
+    chars[n] = 0;
+    return chars;
+}
+
+/* A field of the MRZ: its fillers become spaces, and the spaces at its ends go. */
+static void *field(const char *text, int n)
+{
+    char value[64];
+    int start = 0, end;
+    for (end = 0; end < n; end++) value[end] = text[end] == '<' ? ' ' : text[end];
+    while (start < end && value[start] == ' ') start++;
+    while (end > start && value[end - 1] == ' ') end--;
+    return bstr(value + start, end - start);
+}
+
+/* Decodes a passport's two-line MRZ and hands its fields to the MRZ callback in ViewModel's DLL_MRZDATA order. */
+static void read_mrz(void)
+{
+    char path[4096], lines[2][64], raw[160];
+    FILE *f;
+    int count = 0;
+    if (terminated || !document("mrz.txt", path) || !(f = fopen(path, "r"))) return;
+    while (count < 2 && fgets(lines[count], sizeof lines[0], f)) {
+        lines[count][strcspn(lines[count], "\r\n")] = 0;
+        if (lines[count][0]) count++;
+    }
+    fclose(f);
+    const char *l1 = lines[0], *l2 = lines[1];
+    if (count < 2 || strlen(l1) != 44 || strlen(l2) != 44) return;
+    char composite[40];
+    memcpy(composite, l2, 10);
+    memcpy(composite + 10, l2 + 13, 7);
+    memcpy(composite + 17, l2 + 21, 22);
+    composite[39] = l2[43];
+    mrz_valid = check(l2, 9) && check(l2 + 13, 6) && check(l2 + 21, 6) && check(l2 + 28, 14) && check(composite, 39);
+    status.MRZDecoded = 1;
+    if (!on_mrz) return;
+    snprintf(raw, sizeof raw, "%s\r\n%s", l1, l2);
+    const char *names = l1 + 5, *split = strstr(names, "<<");
+    int last = split ? (int)(split - names) : 39;
+    void *fields[12] = {bstr(raw, strlen(raw)), field(l2, 9), field(l2 + 13, 6), field(l2 + 21, 6), field(l1 + 2, 3),
+                        field(l2 + 10, 3), field(names, last), field(names + last, 39 - last), field(l1, 2),
+                        field(l2 + 28, 14), bstr("", 0), field(l2 + 20, 1)};
+    uint32_t copy = parameter;
+    on_mrz(&copy, fields);
+    for (int i = 0; i < 12; i++) free((uint32_t *)fields[i] - 1);
+}
+
 static void *read_document(void *unused)
 {
     char path[4096], name[16];
     status.DocumentPresent = status.PassportPresent = document("", path) != NULL;
-    status.MRZDecoded = status.RFIDDecoded = 0;
+    status.MRZDecoded = status.RFIDDecoded = mrz_valid = 0;
     if (!status.DocumentPresent) { status.Busy = 0; reading = 0; return NULL; }
     post(READING_START);
     if (status.InfraredEnabled) picture(on_image, 0, "ir.png");
     if (pause_ms(500) && status.ColourEnabled) picture(on_image, 1, "colour.png");
     if (pause_ms(500) && status.UVEnabled) picture(on_image, 2, "uv.png");
+    read_mrz();
     if (pause_ms(500) && status.RFIDEnabled) {
         chip_file("COM.bin", COM_GROUP);
         for (int g = 1; g <= 16; g++) { snprintf(name, sizeof name, "DG%d.bin", g); chip_file(name, 1 << (g - 1)); }
@@ -161,13 +228,6 @@ static void *read_document(void *unused)
         if (f) { if (!fgets(text, sizeof text, f)) text[0] = 0; fclose(f); }
         uint32_t copy = parameter;
         on_barcode(&copy, 0, text);
-    }
-    /* The MRZ callback is called only for a document that holds an MRZ (see the README). */
-    if (on_mrz && document("mrz.txt", path)) {
-        struct { void *fields[12]; } mrz = {{0}};
-        uint32_t copy = parameter;
-        on_mrz(&copy, &mrz);
-        status.MRZDecoded = 1;
     }
     status.Busy = 0;
     post(PROCESSING_COMPLETE);
@@ -254,13 +314,9 @@ void voSethWnd(void *handle)
     if (status.Active) post(SCANNER_CONNECTED);
 }
 
-void voSetBarcodeStateMachine(int value) { }
-void voSetDecodeOrder(int value) { }
-int voSetCaptureResolution(int resolution) { return 1; }
 int voSetDataGroupsRequired(int groups) { groups_required = groups; return 1; }
 void voEnablePassiveAuthentication(int on) { passive = on; }
 void voEnableActiveAuthentication(int on) { active = on; }
-void voEnableTerminalAuthentication(int on) { }
 void voSetMRZValidation(int on) { }
 void voSetFaceDetectionBorder(float x, float y) { }
 
@@ -277,8 +333,7 @@ int voCheckActiveAuthenticationStatus(void)
     return active && document("DG15.bin", path) ? 1 : 0;
 }
 
-int voCheckChipAuthenticationStatus(void) { return 0; }
-int voGetMrzValidity(void) { return status.MRZDecoded; }
+int voGetMrzValidity(void) { return mrz_valid; }
 int voGetHardwareType(void) { return 1; }
 
 static int text(char *out, uint32_t *size, const char *value)
