@@ -95,9 +95,11 @@ namespace DualConnector
             response.Status = refused ? 0 : 1;
             response.ResponseCodeHost = refused ? "100" : "000";
             response.TextResponse = refused ? Declined : Approved;
-            response.ReceiptData = name + "\r\nTID: " + request.TerminalID + "\r\n" + Declined;
             if (refused)
+            {
+                response.ReceiptData = name + "\r\nTID: " + request.TerminalID + "\r\n" + Declined;
                 return 0;
+            }
 
             bool money = code == 1 || code == 4 || code == 29;
             string number = copy ? kept[0] : (operations.Count + 1).ToString();
