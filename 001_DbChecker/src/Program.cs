@@ -26,8 +26,11 @@ namespace DbChecker
 				// service is restarted rather than left down.
 				if (sc.Status.Equals(ServiceControllerStatus.Stopped) | sc.Status.Equals(ServiceControllerStatus.StopPending))
 				{
+					// A stopping service is first waited for, as Start fails on it. Each wait ends
+					// after 30 seconds with an exception, so a service that never gets there reports 0.
+					sc.WaitForStatus(ServiceControllerStatus.Stopped, TimeSpan.FromSeconds(30));
 					sc.Start();
-					sc.WaitForStatus(ServiceControllerStatus.Running);
+					sc.WaitForStatus(ServiceControllerStatus.Running, TimeSpan.FromSeconds(30));
 				}
 
 				TraceInfo(1);

@@ -38,10 +38,16 @@ namespace System.ServiceProcess
                 throw new InvalidOperationException("Cannot start service " + _name + " on computer '.'.");
         }
 
-        public void WaitForStatus(ServiceControllerStatus desiredStatus)
+        /// <summary>Throws TimeoutException when the status is not reached in time.</summary>
+        public void WaitForStatus(ServiceControllerStatus desiredStatus, TimeSpan timeout)
         {
+            var clock = Stopwatch.StartNew();
             while (Status != desiredStatus)
+            {
+                if (clock.Elapsed > timeout)
+                    throw new TimeoutException("Time out has expired and the operation has not been completed.");
                 Thread.Sleep(250);
+            }
         }
 
         private int Service(string verb)

@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using System.Text;
+using System.Threading.Tasks;
 using Xunit;
 
 public class DbCheckerTests
@@ -44,9 +45,20 @@ public class DbCheckerTests
     }
 
     [Fact]
-    public void UnknownServiceReportsZeroAndNoArgumentMinusOne()
+    public void UnknownOrNeverRunningServiceReportsZeroAndNoArgumentMinusOne()
     {
         Assert.Equal("0", Run(Base64("no-such-service")));
         Assert.Equal("-1", Run());
+
+        // A service whose start succeeds but which never runs.
+        File.WriteAllText("/etc/init.d/never-runs", "#!/bin/sh\ncase \"$1\" in start) exit 0;; *) exit 3;; esac\n");
+        Process.Start("chmod", "+x /etc/init.d/never-runs").WaitForExit();
+        try
+        {
+            var run = Task.Run(() => Run(Base64("never-runs")));
+            Assert.True(run.Wait(TimeSpan.FromSeconds(60)), "still waiting");
+            Assert.Equal("0", run.Result);
+        }
+        finally { File.Delete("/etc/init.d/never-runs"); }
     }
 }
