@@ -31,7 +31,7 @@ namespace POSManager
                     StatusMessage = t.ErrorText,
                     Rrn = t.RRN,
                     OperationId = t.OperationID,
-                    Receipts = IngenicoHelper.Transaction.Receipts,
+                    Receipts = IngenicoHelper.Transaction.Receipts.ToList(),
                     AuthorizationCode = t.AuthCode,
                     ResponseCodeHost = code.Trim()
                 };
@@ -72,7 +72,7 @@ namespace POSManager
                     StatusMessage = t.ErrorText,
                     Rrn = t.RRN,
                     OperationId = t.OperationID,
-                    Receipts = IngenicoHelper.Transaction.Receipts,
+                    Receipts = IngenicoHelper.Transaction.Receipts.ToList(),
                     AuthorizationCode = t.AuthCode,
                     ResponseCodeHost = code.Trim(),
                 };
@@ -108,7 +108,7 @@ namespace POSManager
                 return new PosTerminalResponse()
                 {
                     StatusId = Convert.ToInt32(t),
-                    Receipts = IngenicoHelper.Transaction.Receipts,
+                    Receipts = IngenicoHelper.Transaction.Receipts.ToList(),
                 };
             }
             catch (Exception e)
@@ -142,7 +142,7 @@ namespace POSManager
                 return new PosTerminalResponse()
                 {
                     StatusId = Convert.ToInt32(t),
-                    Receipts = IngenicoHelper.Transaction.Receipts,
+                    Receipts = IngenicoHelper.Transaction.Receipts.ToList(),
                 };
             }
             catch (Exception e)
@@ -176,7 +176,7 @@ namespace POSManager
                 return new PosTerminalResponse()
                 {
                     StatusId = Convert.ToInt32(t),
-                    Receipts = IngenicoHelper.Transaction.Receipts,
+                    Receipts = IngenicoHelper.Transaction.Receipts.ToList(),
                 };
             }
             catch (Exception e)

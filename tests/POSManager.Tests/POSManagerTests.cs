@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Text;
 using System.Threading.Tasks;
@@ -64,6 +65,9 @@ public class POSManagerTests : IClassFixture<KaspiTerminalStub>
         Assert.Equal(0, declined.StatusId);
         Assert.Equal("57", declined.ResponseCodeHost);
         Assert.Equal("57 - Currency not supported", declined.StatusMessage);
+        var first = IngenicoPOS.MakePayment("X9", 100, "981", false);
+        IngenicoPOS.MakeCredit("X9", 200, "981", false);
+        Assert.Equal(new[] { "SALE", "TERMINAL X9", "AMOUNT 1.00 981" }, first.Receipts[0].Split('\n').Take(3));
         Assert.Equal(1, Run("{\"ProtocolType\":\"Xconnect\",\"OperationType\":\"CloseDay\",\"TerminalAlias\":\"X9\"}").StatusId);
     }
 
