@@ -68,7 +68,7 @@ namespace NorneLix
             switch (method)
             {
                case "POST":
-                  HttpResponse = await client.PostAsync(req.Api, new StringContent(req.RequestBody, Encoding.UTF8, req.ContentType));
+                  HttpResponse = await client.PostAsync(req.Api, new StringContent(req.RequestBody ?? "", Encoding.UTF8, req.ContentType));
                   break;
                case "GET":
                   HttpResponse = await client.GetAsync(req.Api);
@@ -76,11 +76,14 @@ namespace NorneLix
                case "DELETE":
                   HttpResponse = await client.DeleteAsync(req.Api);
                   break;
+               default:
+                  return BadRequest($"The method {req.Method} is not relayed.");
             }
 
             var statusCode = (Int32)HttpResponse.StatusCode;
             
             Stream stream = await HttpResponse.Content.ReadAsStreamAsync();
+            Response.ContentType = HttpResponse.Content.Headers.ContentType?.ToString();
             
             return StatusCode(statusCode, stream);
          }

@@ -25,13 +25,12 @@ namespace NorneLix
             app.UseDeveloperExceptionPage();
          }
 
+         app.UseResponseCompression();
          app.UseRouting();
          app.UseEndpoints(endpoints =>
          {
             endpoints.MapControllers();
          });
-
-         app.UseResponseCompression();
       }
    }
 }

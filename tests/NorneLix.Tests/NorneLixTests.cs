@@ -69,5 +69,15 @@ public class NorneLixTests : IAsyncLifetime
         var response = await Invoke("{\"method\":\"GET\",\"base_address\":\"http://127.0.0.1:5082/\"}");
         Assert.Equal(HttpStatusCode.BadRequest, response.StatusCode);
         Assert.Contains("The api field is required.", await response.Content.ReadAsStringAsync());
+        response = await Invoke("{\"method\":\"PUT\",\"base_address\":\"http://127.0.0.1:5082/\",\"api\":\"orders/7\"}");
+        Assert.Equal(HttpStatusCode.BadRequest, response.StatusCode);
+    }
+
+    [Fact]
+    public async Task APostWithoutABodyIsRelayedEmpty()
+    {
+        var response = await Invoke("{\"method\":\"POST\",\"base_address\":\"http://127.0.0.1:5082/\",\"api\":\"orders/7\"}");
+        Assert.Equal(HttpStatusCode.Created, response.StatusCode);
+        Assert.Equal("POST /orders/7  ", await response.Content.ReadAsStringAsync());
     }
 }
