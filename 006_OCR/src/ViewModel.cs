@@ -45,7 +45,7 @@ namespace OCR
 
         /// <summary>
         /// Each bitmap field holds the image currently shown in its picture box; the callback
-        /// disposes the previous one before replacing it.
+        /// disposes the previous one after replacing it.
         /// </summary>
         Bitmap irBitmap;
 
@@ -280,8 +280,8 @@ namespace OCR
             voSethWnd(handle);
         }
         /// <summary>
-        /// Only the MRZ and image callbacks are registered again here; barcode, chip and face
-        /// callbacks are not, and the face border and MRZ validation settings are not reapplied.
+        /// Every callback is registered again, and the face border and MRZ validation are
+        /// reapplied after the same wait as in initialiseReader.
         /// </summary>
         public void reInitialiseReader()
         {
@@ -290,6 +290,12 @@ namespace OCR
             uint Parameter = 0;
             voRegisterMrzCallback(md, ref Parameter);
             voRegisterImageCallback(id, ref Parameter);
+            voRegisterBarcodeCallback(bd, ref Parameter);
+            voRegisterRFIDDataCallback(rifd, ref Parameter);
+            voRegisterFaceDetectImageCallback(fd, ref Parameter);
+            System.Threading.Thread.Sleep(1000);
+            voSetFaceDetectionBorder(20f,50f);
+            voSetMRZValidation(true);
         }
 
         public bool startReader()
@@ -485,65 +491,71 @@ namespace OCR
 
         /// <summary>
         /// Image.FromHbitmap copies the native bitmap into a new GDI+ Bitmap. The old Bitmap is
-        /// disposed before the replacement is created, while the picture box may still reference it
-        /// until the Invoke completes.
+        /// disposed only after the Invoke has put the replacement in the picture box, so the box
+        /// never paints a disposed bitmap.
         /// </summary>
         private void ImageCallback(ref UInt32 Parameter, int ImageType, IntPtr Handle)
         {
+            Bitmap previous;
             switch (ImageType)
             {
                 case 0:
-                    if (irBitmap != null)
-                    {
-                        irBitmap.Dispose();
-                    }
+                    previous = irBitmap;
                     irBitmap = Image.FromHbitmap(Handle);
                     frontend.pictureBoxGrey.Invoke(new updatePictureBox(updatePicture), new Object[] { irBitmap, ImageType });
+                    if (previous != null)
+                    {
+                        previous.Dispose();
+                    }
                     break;
 
                 case 1:
-                    if (colourBitmap != null)
-                    {
-                        colourBitmap.Dispose();
-                    }
+                    previous = colourBitmap;
                     colourBitmap = Image.FromHbitmap(Handle);
                     frontend.pictureBoxColour.Invoke(new updatePictureBox(updatePicture), new Object[] { colourBitmap, ImageType });
+                    if (previous != null)
+                    {
+                        previous.Dispose();
+                    }
                     break;
 
                 case 2:
-                    if (uvBitmap != null)
-                    {
-                        uvBitmap.Dispose();
-                    }
+                    previous = uvBitmap;
                     uvBitmap = Image.FromHbitmap(Handle);
                     frontend.pictureBoxUV.Invoke(new updatePictureBox(updatePicture), new Object[] { uvBitmap, ImageType });
+                    if (previous != null)
+                    {
+                        previous.Dispose();
+                    }
                     break;
 
                 case 3:
-                    if (rfidBitmap != null)
-                    {
-                        rfidBitmap.Dispose();
-                    }
+                    previous = rfidBitmap;
                     rfidBitmap = Image.FromHbitmap(Handle);
                     frontend.pictureBoxRFID.Invoke(new updatePictureBox(updatePicture), new Object[] { rfidBitmap, ImageType });
+                    if (previous != null)
+                    {
+                        previous.Dispose();
+                    }
                     break;
             }
         }
 
         /// <summary>
-        /// Shares the dispose-then-replace pattern of the image callback, with a single slot for
+        /// Shares the replace-then-dispose pattern of the image callback, with a single slot for
         /// every face image whatever its ImageType.
         /// </summary>
         private void FaceCallback(ref UInt32 Parameter, int ImageType, IntPtr Handle)
         {
         
            
-            if (faceBitmap != null)
-            {
-                faceBitmap.Dispose();
-            }
+            Bitmap previous = faceBitmap;
             faceBitmap = Image.FromHbitmap(Handle);
             frontend.pictureFaceBox.Invoke(new updatePictureBox(updateFacePicture), new Object[] { faceBitmap, ImageType });
+            if (previous != null)
+            {
+                previous.Dispose();
+            }
 
         }
 

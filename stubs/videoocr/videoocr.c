@@ -119,14 +119,15 @@ static void picture(image_cb callback, int type, const char *name)
 static void chip_file(const char *name, int group)
 {
     char path[4096];
-    if (!on_rfid || terminated || !(group & groups_required) || !document(name, path)) return;
+    rfid_cb callback = on_rfid;
+    if (!callback || terminated || !(group & groups_required) || !document(name, path)) return;
     FILE *f = fopen(path, "rb");
     if (!f) return;
     char data[65536];
     int length = (int)fread(data, 1, sizeof data, f);
     fclose(f);
     uint32_t copy = parameter;
-    on_rfid(&copy, data, length, group);
+    callback(&copy, data, length, group);
     status.RFIDDecoded = 1;
 }
 
@@ -191,7 +192,8 @@ static void read_mrz(void)
     composite[39] = l2[43];
     mrz_valid = check(l2, 9) && check(l2 + 13, 6) && check(l2 + 21, 6) && check(l2 + 28, 14) && check(composite, 39);
     status.MRZDecoded = 1;
-    if (!on_mrz) return;
+    mrz_cb callback = on_mrz;
+    if (!callback) return;
     snprintf(raw, sizeof raw, "%s\r\n%s", l1, l2);
     const char *names = l1 + 5, *split = strstr(names, "<<");
     int last = split ? (int)(split - names) : 39;
@@ -199,7 +201,7 @@ static void read_mrz(void)
                         field(l2 + 10, 3), field(names, last), field(names + last, 39 - last), field(l1, 2),
                         field(l2 + 28, 14), bstr("", 0), field(l2 + 20, 1)};
     uint32_t copy = parameter;
-    on_mrz(&copy, fields);
+    callback(&copy, fields);
     for (int i = 0; i < 12; i++) free((uint32_t *)fields[i] - 1);
 }
 
@@ -222,12 +224,13 @@ static void *read_document(void *unused)
     }
     if (pause_ms(500)) picture(on_face, 0, "face.png");
     if (terminated) { reading = 0; return NULL; }
-    if (on_barcode && document("barcode.txt", path)) {
+    barcode_cb barcode = on_barcode;
+    if (barcode && document("barcode.txt", path)) {
         FILE *f = fopen(path, "r");
         char text[1024] = "";
         if (f) { if (!fgets(text, sizeof text, f)) text[0] = 0; fclose(f); }
         uint32_t copy = parameter;
-        on_barcode(&copy, 0, text);
+        barcode(&copy, 0, text);
     }
     status.Busy = 0;
     post(PROCESSING_COMPLETE);
@@ -266,10 +269,15 @@ int voStopRead(void)
     return 1;
 }
 
-/* Ends a read without waiting for it: its thread may be waiting for the window that is closing. */
+/* Ends a read without waiting for it: its thread may be waiting for the window that is closing. The
+ * callbacks are released: a reader initialised again needs them registered again. */
 int voTerminate(void)
 {
     window = 0;
+    on_image = on_face = NULL;
+    on_rfid = NULL;
+    on_barcode = NULL;
+    on_mrz = NULL;
     terminated = stopping = 1;
     status.Active = 0;
     return 1;

@@ -96,6 +96,16 @@ public class OCRTests : IDisposable
     }
 
     [Fact]
+    public void AReinitialisedReaderStillHandsOverTheChipDataAndTheFace()
+    {
+        Model.reInitialiseReader();
+        Field<Button>("buttonStart").PerformClick();
+        Until(() => _form.pictureFaceBox.Image != null);
+        Assert.NotNull(_form.pictureBoxRFID.Image);
+        Assert.Equal("01001011234", Model.PersonalNumber);
+    }
+
+    [Fact]
     public void PicturesAreTakenOnDemandAndAReadCanBeStopped()
     {
         Field<Button>("buttonIR").PerformClick();
