@@ -1446,9 +1446,9 @@ namespace Excel_to_Excel
 			// სვეტების მსვლელობა, სანამ ცარიელ უჯრას არ შეხვდება
 			for(;;)
 			{	
-				// The end of the columns is detected on row 1, not row 0. A column whose second
-				// row is empty stops the whole scan, even if later columns hold data.
-				range = worksheets[0].Range[1,column_index];
+				// The end of the columns is detected on row 0, as in OperationConvert. A column whose
+				// first row is empty stops the whole scan, even if later columns hold data.
+				range = worksheets[0].Range[0,column_index];
 				if (range.Cells.Value==null)
 				{
 					// The locks taken at the start are released here, on the only path that leaves
@@ -1650,10 +1650,21 @@ namespace Excel_to_Excel
 
 			if (DialogResult.OK == sfd_.ShowDialog()) //если файл выбран то
 			{
-				// The workbook is locked while it is written, as in the convert operations.
+				// The workbook is locked while it is written, as in the convert operations. A failed
+				// write is shown to the user, and the lock is released either way.
 				workbookView2.GetLock();
-				workbookView2.ActiveWorkbook.SaveAs(sfd_.FileName, SpreadsheetGear.FileFormat.Excel8);
-				workbookView2.ReleaseLock();
+				try
+				{
+					workbookView2.ActiveWorkbook.SaveAs(sfd_.FileName, SpreadsheetGear.FileFormat.Excel8);
+				}
+				catch (Exception ex)
+				{
+					MessageBox.Show(ex.Message, "შენახვა:", MessageBoxButtons.OK, MessageBoxIcon.Error);
+				}
+				finally
+				{
+					workbookView2.ReleaseLock();
+				}
 			}
 
 		}
@@ -1740,8 +1751,8 @@ namespace Excel_to_Excel
 			//Если индекс комбо 3 (Oris и сплитер), то только в этом случае можно выполнить автоконверт и авторазбивку
 			if (toolComboFont.SelectedIndex==3)
 			{
-				// The success message appears only if the operation finishes without throwing. Any
-				// exception is swallowed, so the user then sees no message.
+				// The success message appears only if the operation finishes without throwing;
+				// otherwise the error is shown.
 				try
 				{
 					// Index 3 is the only entry that runs the split-and-convert path. Every other
@@ -1749,8 +1760,9 @@ namespace Excel_to_Excel
 					OperationSplitAndConvert();					
 					MessageBox.Show("კონვერტაცია დაყოფით წარმატებით დასრულდა","კონვერტაცია:",MessageBoxButtons.OK,MessageBoxIcon.Asterisk);
 				}
-				catch
+				catch (Exception ex)
 				{
+					MessageBox.Show(ex.Message,"კონვერტაცია:",MessageBoxButtons.OK,MessageBoxIcon.Error);
 				}
 			}
 			else OperationConvert();

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Excel_to_Excel;
@@ -117,6 +118,13 @@ public class ExceltoExcelTests : IDisposable
         Field<ToolStripButton>("btnClear").PerformClick();
         Assert.Null(Source(0, 0).Value);
         Assert.Null(Result(0, 0).Value);
+
+        // A file that can't be written: the error is shown and the result view is unlocked again.
+        Modal.ChooseFile("/proc/result.xls", "Save");
+        Modal.Press("OK");
+        Field<ToolStripButton>("strButtonSave").PerformClick();
+        Assert.Contains("result.xls", Modal.Messages.Last());
+        Assert.True(System.Threading.Tasks.Task.Run(() => Field<WorkbookView>("workbookView2").GetLock()).Wait(1000));
     }
 
     [Theory]
