@@ -105,19 +105,28 @@ namespace Escales
                     if (!this.ConnectToStrixM())
                         return false;
 
-                    if (with_cleanup)
+                    // The session is disconnected again whether the sync succeeds or throws, as in
+                    // CheckConnection.
+                    try
                     {
-                        // очищаем все пользовательские плу
-                        for (int x = this.ShtrixM.PLUCount, i = 1; i < x; i++)
+                        if (with_cleanup)
                         {
-                            // The driver acts on the selected PLUNumber, so it is set before each
-                            // delete.
-                            this.ShtrixM.PLUNumber = i;
-                            this.ShtrixM.DeletePLUData();
+                            // очищаем все пользовательские плу
+                            for (int x = this.ShtrixM.PLUCount, i = 1; i <= x; i++)
+                            {
+                                // The driver acts on the selected PLUNumber, so it is set before each
+                                // delete.
+                                this.ShtrixM.PLUNumber = i;
+                                this.ShtrixM.DeletePLUData();
+                            }
                         }
-                    }
 
-                    return this.SendDataToStrixM();
+                        return this.SendDataToStrixM();
+                    }
+                    finally
+                    {
+                        this.ShtrixM.Disconnect();
+                    }
                 case ScaleType.Cas:
                     if (!this.ConnectToCas())
                         return false;

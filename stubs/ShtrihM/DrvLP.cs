@@ -49,6 +49,8 @@ namespace AddIn
 
         public int Disconnect()
         {
+            if (_connected != null)
+                Console.WriteLine("ShtrihM " + _connected + ": disconnected");
             _connected = null;
             return 0;
         }
