@@ -146,6 +146,8 @@ namespace LorriVia.Helpers
             foreach (var proc in procs)
             {
                 proc.Kill();
+                // Kill only asks the process to end; its files are replaced once it has exited.
+                proc.WaitForExit();
             }
 
             return true;
