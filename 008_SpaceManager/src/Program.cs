@@ -54,10 +54,9 @@ namespace SpaceManager
                 {
                     case SpaceCommand.CheckCompany:
                         {
-                            // Query values are inserted unescaped, so a tax number, user or token
-                            // containing '&', '=' or spaces changes the query string the server
-                            // receives.
-                            string _request = $"checkcompanyinspace?TaxNumber={info.TaxNumber}&SenderUser={(info.SenderUser)}&Source=Norvotia&Secret={info.Token}";
+                            // Query values are escaped, so a tax number, user or token containing
+                            // '&', '=', '+' or spaces reaches the server as it was given.
+                            string _request = $"checkcompanyinspace?TaxNumber={System.Net.WebUtility.UrlEncode(info.TaxNumber)}&SenderUser={System.Net.WebUtility.UrlEncode(info.SenderUser)}&Source=Norvotia&Secret={System.Net.WebUtility.UrlEncode(info.Token)}";
                             TraceInfo(await GetRequest(_request));
                             break;
                         }
