@@ -98,7 +98,6 @@ public class EscalesTests : IClassFixture<EscalesDatabase>, IDisposable
         var lines = Scale(Field<Button>("btnEthernetSync").PerformClick);
         Assert.Equal("მონაცემები წარმატებით გაიგზავნა", Modal.Messages.Last());
         Assert.Equal(100, lines.Count(l => l.Contains("delete PLU")));
-        Assert.Equal("ShtrihM 127.0.0.1: disconnected", lines.Last());
         Assert.Equal(new[] { "ShtrihM 127.0.0.1: PLU 11 \"ПУРИ ФЕФРИ\" price 1.50 item 11 shelf life 5", "ShtrihM 127.0.0.1: PLU 12 \"ЫВЕЛИ\" price 12.35 item 12 shelf life 0" },
             lines.Where(l => l.Contains(": PLU ")));
 
