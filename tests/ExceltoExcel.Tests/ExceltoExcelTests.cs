@@ -119,11 +119,13 @@ public class ExceltoExcelTests : IDisposable
         Assert.Null(Source(0, 0).Value);
         Assert.Null(Result(0, 0).Value);
 
-        // A file that can't be written: the error is shown and the result view is unlocked again.
-        Modal.ChooseFile("/proc/result.xls", "Save");
+        // A file open elsewhere: the error is shown and the result view is unlocked again.
+        Modal.ChooseFile(saved, "Save");
         Modal.Press("OK");
-        Field<ToolStripButton>("strButtonSave").PerformClick();
-        Assert.Contains("result.xls", Modal.Messages.Last());
+        Modal.Press("OK");
+        using (new FileStream(saved, FileMode.Open, FileAccess.Read, FileShare.None))
+            Field<ToolStripButton>("strButtonSave").PerformClick();
+        Assert.Contains("Sharing violation", Modal.Messages.Last());
         Assert.True(System.Threading.Tasks.Task.Run(() => Field<WorkbookView>("workbookView2").GetLock()).Wait(1000));
     }
 

@@ -28,7 +28,7 @@ public static class Modal
             Answered.Add(dialog);
             var next = Answers.Dequeue();
             if (Answers.Count == 0) { _timer.Dispose(); _timer = null; }
-            next(dialog);
+            dialog.BeginInvoke(next, dialog); // after this tick, so that a modal the answer opens gets its own tick
         };
         _timer.Start();
     }
