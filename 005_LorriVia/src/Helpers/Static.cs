@@ -139,7 +139,8 @@ namespace LorriVia.Helpers
 
         private static bool KillProcesses()
         {
-            var procs = Process.GetProcesses().Where(p => p.ProcessName == "NORVOTIA").ToList();
+            // By name: a process that exits during the scan is skipped instead of failing the update.
+            var procs = Process.GetProcessesByName("NORVOTIA").ToList();
             if (procs == null || !procs.Any())
                 return true;
 
