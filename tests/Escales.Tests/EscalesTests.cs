@@ -45,7 +45,7 @@ public class EscalesTests : IClassFixture<EscalesDatabase>, IDisposable
 
     public EscalesTests() { _form.Show(); }
 
-    public void Dispose() { _form.Dispose(); }
+    public void Dispose() { _form.Dispose(); Modal.Check(); }
 
     T Field<T>(string name) => (T)typeof(SyncForm).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_form);
 

@@ -18,7 +18,7 @@ public class ExceltoExcelTests : IDisposable
 
     public ExceltoExcelTests() { _form.Show(); }
 
-    public void Dispose() { _form.Dispose(); }
+    public void Dispose() { _form.Dispose(); Modal.Check(); }
 
     T Field<T>(string name) => (T)typeof(ConvertToUnicode).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_form);
 
@@ -45,6 +45,8 @@ public class ExceltoExcelTests : IDisposable
         using (var file = File.Create(path)) book.Write(file);
         return path;
     }
+
+    static bool Release(object gate) { System.Threading.Monitor.Exit(gate); return true; }
 
     void Open(string path)
     {
@@ -126,7 +128,8 @@ public class ExceltoExcelTests : IDisposable
         using (new FileStream(saved, FileMode.Open, FileAccess.Read, FileShare.None))
             Field<ToolStripButton>("strButtonSave").PerformClick();
         Assert.Contains("Sharing violation", Modal.Messages.Last());
-        Assert.True(System.Threading.Tasks.Task.Run(() => Field<WorkbookView>("workbookView2").GetLock()).Wait(1000));
+        var gate = typeof(WorkbookView).GetField("_lock", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Field<WorkbookView>("workbookView2"));
+        Assert.True(System.Threading.Tasks.Task.Run(() => System.Threading.Monitor.TryEnter(gate) && Release(gate)).Result);
     }
 
     [Theory]

@@ -7,30 +7,61 @@ using System.Windows.Forms;
 /// <summary>
 /// Answers, in order, the modal windows (file dialogs, message boxes) that a click opens, from the
 /// modal window's own message loop, the way a user would, and keeps the text of each message box.
+/// A modal window that no answer is queued for is closed after 15 seconds and kept in Unanswered,
+/// so that a test fails instead of waiting for ever.
 /// </summary>
 public static class Modal
 {
     static readonly Queue<Action<Form>> Answers = new Queue<Action<Form>>();
     static readonly HashSet<Form> Answered = new HashSet<Form>();
-    static Timer _timer;
+    static readonly Dictionary<Form, DateTime> Waiting = new Dictionary<Form, DateTime>();
+    static readonly System.Threading.Timer Watch = new System.Threading.Timer(_ => Tick(), null, 100, 100);
 
     public static readonly List<string> Messages = new List<string>();
+    public static readonly List<string> Unanswered = new List<string>();
 
     public static void Answer(Action<Form> answer)
     {
-        Answers.Enqueue(answer);
-        if (_timer != null) return;
-        _timer = new Timer { Interval = 100 };
-        _timer.Tick += (s, e) =>
+        lock (Answers) Answers.Enqueue(answer);
+    }
+
+    static void Tick()
+    {
+        lock (Answers)
+            try
+            {
+                var dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal && f.IsHandleCreated && !Answered.Contains(f));
+                if (dialog == null) return;
+                if (Answers.Count > 0)
+                {
+                    dialog.BeginInvoke(Answers.Peek(), dialog);
+                    Answered.Add(dialog);
+                    Answers.Dequeue();
+                }
+                else if (!Waiting.ContainsKey(dialog)) Waiting[dialog] = DateTime.Now;
+                else if (DateTime.Now - Waiting[dialog] > TimeSpan.FromSeconds(15))
+                {
+                    dialog.BeginInvoke(new Action(() =>
+                    {
+                        lock (Answers) Unanswered.Add(string.Join(" | ", new[] { dialog.GetType().Name, dialog.Text, Text(dialog) }.Concat(Controls(dialog).Select(c => c.Text))));
+                        dialog.Close();
+                    }));
+                    Answered.Add(dialog);
+                }
+            }
+            catch (InvalidOperationException) { } // the open windows changed while they were read; the next tick tries again
+    }
+
+    /// <summary>Fails if a modal window went unanswered or an answer was left over, and starts afresh.</summary>
+    public static void Check()
+    {
+        lock (Answers)
         {
-            var dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal && !Answered.Contains(f));
-            if (dialog == null) return;
-            Answered.Add(dialog);
-            var next = Answers.Dequeue();
-            if (Answers.Count == 0) { _timer.Dispose(); _timer = null; }
-            dialog.BeginInvoke(next, dialog); // after this tick, so that a modal the answer opens gets its own tick
-        };
-        _timer.Start();
+            var problems = Unanswered.Select(u => "unanswered: " + u).Concat(Answers.Select(a => "left over: an answer")).ToList();
+            Unanswered.Clear();
+            Answers.Clear();
+            if (problems.Count > 0) throw new InvalidOperationException(string.Join(Environment.NewLine, problems));
+        }
     }
 
     public static IEnumerable<Control> Controls(Control parent) =>
@@ -39,9 +70,12 @@ public static class Modal
     /// <summary>Presses a message box's button after keeping its text.</summary>
     public static void Press(string button) => Answer(dialog =>
     {
-        Messages.Add(dialog.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(dialog) as string);
+        Messages.Add(Text(dialog));
         Press(dialog, button);
     });
+
+    static string Text(Form dialog) =>
+        dialog.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(dialog) as string;
 
     static void Press(Form dialog, string button) =>
         Controls(dialog).OfType<Button>().First(b => b.Text.Replace("&", "") == button).PerformClick();
