@@ -49,7 +49,7 @@ public static class Modal
                     Answered.Add(dialog);
                 }
             }
-            catch (InvalidOperationException) { } // the open windows changed while they were read; the next tick tries again
+            catch (Exception) { } // the open windows changed while they were read; the next tick tries again
     }
 
     /// <summary>Fails if a modal window went unanswered or an answer was left over, and starts afresh.</summary>
