@@ -7,18 +7,18 @@ using System.Windows.Forms;
 /// <summary>
 /// Answers, in order, the modal windows (file dialogs, message boxes) that a click opens, from the
 /// modal window's own message loop, the way a user would, and keeps the text of each message box.
-/// A modal window that no answer is queued for is closed after 15 seconds and kept in Unanswered,
-/// so that a test fails instead of waiting for ever.
+/// A modal window that no answer is queued for is closed after 15 seconds, and Check
+/// then fails its test instead of letting it wait for ever.
 /// </summary>
 public static class Modal
 {
     static readonly Queue<Action<Form>> Answers = new Queue<Action<Form>>();
     static readonly HashSet<Form> Answered = new HashSet<Form>();
     static readonly Dictionary<Form, DateTime> Waiting = new Dictionary<Form, DateTime>();
+    static readonly List<string> Unanswered = new List<string>();
     static readonly System.Threading.Timer Watch = new System.Threading.Timer(_ => Tick(), null, 100, 100);
 
     public static readonly List<string> Messages = new List<string>();
-    public static readonly List<string> Unanswered = new List<string>();
 
     public static void Answer(Action<Form> answer)
     {
