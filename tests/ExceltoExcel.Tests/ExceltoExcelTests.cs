@@ -46,8 +46,6 @@ public class ExceltoExcelTests : IDisposable
         return path;
     }
 
-    static bool Release(object gate) { System.Threading.Monitor.Exit(gate); return true; }
-
     void Open(string path)
     {
         Modal.ChooseFile(path, "Open");
@@ -129,7 +127,12 @@ public class ExceltoExcelTests : IDisposable
             Field<ToolStripButton>("strButtonSave").PerformClick();
         Assert.Contains("Sharing violation", Modal.Messages.Last());
         var gate = typeof(WorkbookView).GetField("_lock", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Field<WorkbookView>("workbookView2"));
-        Assert.True(System.Threading.Tasks.Task.Run(() => System.Threading.Monitor.TryEnter(gate) && Release(gate)).Result);
+        Assert.True(System.Threading.Tasks.Task.Run(() =>
+        {
+            if (!System.Threading.Monitor.TryEnter(gate)) return false;
+            System.Threading.Monitor.Exit(gate);
+            return true;
+        }).Result);
     }
 
     [Theory]
