@@ -7,13 +7,14 @@ using System.Windows.Forms;
 /// <summary>
 /// Answers, in order, the modal windows (file dialogs, message boxes) that a click opens, from the
 /// modal window's own message loop, the way a user would, and keeps the text of each message box.
-/// A modal window that no answer is queued for is closed after 15 seconds, and Check
+/// A modal window still open 15 seconds after it was found, answered or not, is closed, and Check
 /// then fails its test instead of letting it wait for ever.
 /// </summary>
 public static class Modal
 {
     static readonly Queue<Action<Form>> Answers = new Queue<Action<Form>>();
     static readonly HashSet<Form> Answered = new HashSet<Form>();
+    static readonly HashSet<Form> Closed = new HashSet<Form>();
     static readonly Dictionary<Form, DateTime> Waiting = new Dictionary<Form, DateTime>();
     static readonly List<string> Unanswered = new List<string>();
     static readonly System.Threading.Timer Watch = new System.Threading.Timer(_ => Tick(), null, 100, 100);
@@ -30,15 +31,19 @@ public static class Modal
         lock (Answers)
             try
             {
-                var dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal && f.IsHandleCreated && !Answered.Contains(f));
-                if (dialog == null) return;
-                if (Answers.Count > 0)
+                var open = Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.IsHandleCreated).ToList();
+                var dialog = open.LastOrDefault(f => !Answered.Contains(f));
+                if (dialog != null && Answers.Count > 0)
                 {
                     dialog.BeginInvoke(Answers.Peek(), dialog);
                     Answered.Add(dialog);
                     Answers.Dequeue();
+                    return;
                 }
-                else if (!Waiting.ContainsKey(dialog)) Waiting[dialog] = DateTime.Now;
+                // The newest modal window, answered or not, that is still open after 15 seconds is closed.
+                dialog = open.LastOrDefault(f => !Closed.Contains(f));
+                if (dialog == null) return;
+                if (!Waiting.ContainsKey(dialog)) Waiting[dialog] = DateTime.Now;
                 else if (DateTime.Now - Waiting[dialog] > TimeSpan.FromSeconds(15))
                 {
                     dialog.BeginInvoke(new Action(() =>
@@ -46,7 +51,7 @@ public static class Modal
                         lock (Answers) Unanswered.Add(string.Join(" | ", new[] { dialog.GetType().Name, dialog.Text, Text(dialog) }.Concat(Controls(dialog).Select(c => c.Text))));
                         dialog.Close();
                     }));
-                    Answered.Add(dialog);
+                    Closed.Add(dialog);
                 }
             }
             catch (Exception) { } // the open windows changed while they were read; the next tick tries again
@@ -80,9 +85,14 @@ public static class Modal
     static void Press(Form dialog, string button) =>
         Controls(dialog).OfType<Button>().First(b => b.Text.Replace("&", "") == button).PerformClick();
 
-    /// <summary>Types the path into a file dialog's name box and presses its Open or Save button.</summary>
+    /// <summary>
+    /// Types the path into a file dialog's name box and presses its Open or Save button. Mono's file
+    /// dialog starts in the last folder it showed, or in the desktop folder when that one is gone, and
+    /// refuses every name while its folder is missing, so the desktop folder is made first.
+    /// </summary>
     public static void ChooseFile(string path, string button) => Answer(dialog =>
     {
+        System.IO.Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory, Environment.SpecialFolderOption.DoNotVerify));
         Controls(dialog).OfType<ComboBox>().First(c => c.DropDownStyle != ComboBoxStyle.DropDownList).Text = path;
         Press(dialog, button);
     });
